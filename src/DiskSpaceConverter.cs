@@ -23,9 +23,9 @@ namespace Cyvator.QUARC.UX {
 
             int i = 0;
             double num = byteCount;
-            // Divides by 1024 for each suffix step, e.g. 1536 bytes gives 1.5 and "KB". Values of
-            // 1024 TB or more let i reach 5 and index past the table.
-            while (num >= 1024 && i < suffixes.Length) {
+            // Divides by 1024 for each suffix step, e.g. 1536 bytes gives 1.5 and "KB"; past TB the
+            // number grows instead.
+            while (num >= 1024 && i < suffixes.Length - 1) {
                 num /= 1024;
                 i++;
             }
