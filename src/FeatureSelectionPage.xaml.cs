@@ -34,10 +34,10 @@ namespace Cyvator.QUARC.UX {
 
         private void treeview_PreviewKeyDown(object sender, RoutedEventArgs e) {
             if (((KeyEventArgs)e).Key == Key.Space) {
-                // Throws if nothing is selected or the selected item is not a Feature.
-                Feature selectedFeature = (Feature)((TreeView)sender).SelectedItem;
+                // With nothing selected, or no Feature selected, the Space key does nothing.
+                Feature selectedFeature = ((TreeView)sender).SelectedItem as Feature;
                 // Unlicensed features ignore the Space key.
-                if (selectedFeature.IsLicensed) {
+                if (selectedFeature != null && selectedFeature.IsLicensed) {
                     // An indeterminate (null) or checked box becomes unchecked; only an unchecked
                     // box becomes checked.
                     if (!selectedFeature.IsChecked.HasValue || selectedFeature.IsChecked.Value) {
