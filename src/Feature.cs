@@ -461,10 +461,9 @@ namespace Cyvator.QUARC.UX
 		public bool IsEnabled { 
 			get 
 			{ 
-				// This uses the feature's own licence flag, not the children's aggregate. A
-				// referenced feature is disabled so the user can't uncheck something another
-				// feature needs.
-				return this.is_licensed && this.references == 0;
+				// A parent counts as licensed while any child is. A referenced feature is
+				// disabled so the user can't uncheck something another feature needs.
+				return this.IsLicensed && this.references == 0;
 			}
 		}
 		
