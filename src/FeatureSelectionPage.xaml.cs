@@ -32,8 +32,8 @@ namespace Cyvator.QUARC.UX {
             }
         }
 
-        private void treeview_PreviewKeyDown(object sender, RoutedEventArgs e) {
-            if (((KeyEventArgs)e).Key == Key.Space) {
+        private void treeview_PreviewKeyDown(object sender, KeyEventArgs e) {
+            if (e.Key == Key.Space) {
                 // With nothing selected, or no Feature selected, the Space key does nothing.
                 Feature selectedFeature = ((TreeView)sender).SelectedItem as Feature;
                 // Unlicensed features ignore the Space key.
